@@ -16,6 +16,37 @@ namespace DorroVikClassLibrary
         private ConsolePrintToNative m_consolePrintNative;
         // C++ function parameter
 
+        public unsafe DorroVikCL()
+        {
+            m_loggingToolWin32 = ((DorroVik*)Marshal.AllocHGlobal(sizeof(DorroVik)))->Construct();
+
+            m_consolePrintManaged = Console.WriteLine;
+            m_consolePrintNative = text => m_consolePrintManaged(new string(text));
+            m_loggingToolWin32->SetConsoleFuncPtr(Marshal.GetFunctionPointerForDelegate(m_consolePrintNative));
+        }
+
+        public unsafe void SetProgressCallbackFunction(ProgressCallback progressCallback)
+        {
+            m_pointerToWPF = progressCallback;
+            m_pointerToCL = (str, process) => m_pointerToWPF(new string(str), process);
+            m_loggingToolWin32->SetProgressFuncPtr(Marshal.GetFunctionPointerForDelegate(m_pointerToCL));
+        }
+
+        public unsafe string GetVariousToolSettingsAsXml()
+        {
+            return m_loggingToolWin32->GetVariousToolSettingsAsXml();
+        }
+
+        public unsafe void RunLoggingTools(bool reportProgress, bool printToConsole, bool cleanUpLogFolder, string zipFileName)
+        {
+            m_loggingToolWin32->RunLoggingTools(reportProgress, printToConsole, cleanUpLogFolder, zipFileName);
+        }
+
+        public unsafe void MakeFocusUndoFilesArchive(string zipFileName)
+        {
+            m_loggingToolWin32->MakeFocusUndoFilesArchive(zipFileName);
+        }
+
         public unsafe void CleanPointers()
         {
             // delete current set of console/progress functions
