@@ -106,7 +106,7 @@ namespace BrineRa
                 if (!NMProfileTransferToolCL.OnExportDynamicSettings(lArgs[1]))
                 {
                     success = false;
-                    outputMsg = "\nThe import did not succeed. Check your input parameters and try again.";
+                    outputMsg = "\nThe export did not succeed. Check your input parameters and try again.";
                 }
             }
             /* ARGUMENT: -ftfpmt C:\pathtoTheZipFile\zipFileName.zip

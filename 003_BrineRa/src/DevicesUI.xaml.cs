@@ -119,6 +119,10 @@ namespace BrineRa
                             Grid.SetRow(proxyStackPanel, maxRows);
                             Grid.SetColumn(proxyStackPanel, 1);
                         }
+
+                        // Advances only for a device that owns a row, so each later proxy gets the
+                        // next row whatever clients came between.
+                        maxRows++;
                     }
                     else 
                     {
@@ -135,9 +139,6 @@ namespace BrineRa
                         
                         Grid.SetColumn(deviceelement, 2);
                     }
-                    // Advances for every item, clients included, so with two proxies and one
-                    // client between them the second proxy lands on row 2.
-                    maxRows++;
                 }
                 
             }));

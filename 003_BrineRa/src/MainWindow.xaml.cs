@@ -12,7 +12,6 @@ using System.Windows.Shell;
 using System.Globalization;
 using System.Linq;
 using Microsoft.Win32;
-using NMProfileTransferTool;
 
 
 namespace BrineRa
@@ -81,14 +80,14 @@ namespace BrineRa
                     // chosen culture.
                     CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(culture.Name);
                     CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo(culture.Name);
-                    Cultures.Resources.Culture = new CultureInfo(culture.Name);
+                    DorroVik.Cultures.Resources.Culture = new CultureInfo(culture.Name);
 
                     break;
 
                 default:
                     CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
                     CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en-US");
-                    Cultures.Resources.Culture = new CultureInfo("en-US");
+                    DorroVik.Cultures.Resources.Culture = new CultureInfo("en-US");
 
                     break;
             }
