@@ -11,7 +11,7 @@ namespace DorroVikClassLibrary
     /// its only fields are the console and progress function pointers it reports through; a zero
     /// pointer is not called.
     /// </summary>
-    public unsafe struct DorroVik
+    internal unsafe struct DorroVik
     {
         private const string SettingsFileName = "DorroVikSettings.xml";
 

@@ -11,7 +11,7 @@ namespace BrineRaClassLibrary
     /// devices from the NM API and, once constructed, hears of their changes, which it passes as XML
     /// to the stored CL callback.
     /// </summary>
-    public unsafe struct BrineRaWin32
+    internal unsafe struct BrineRaWin32
     {
         private nint m_callback;
 
