@@ -97,6 +97,7 @@ namespace BrineRa
         m_zipFileName = saveFileDialog.FileName;
 
         // keep a local copy of the Focus undo files archive name (used for others methods)
+        m_focusUndoFileszipFileName = "";
         if(FocusUndoFiles.IsChecked == true)
         {
           saveFileDialog.Title = "Choose a file name for the Focus undo files archive";

@@ -97,15 +97,15 @@ namespace BrineRa
 				}
 
 				// The import reports success by returning an empty result; any non-empty result is
-				// shown as a failure.
-				if (NMProfileTransferToolCL.OnImportDynamicSettings(fileDialog.FileName).Length == 0)
+				// the error text, shown as a failure.
+				string result = NMProfileTransferToolCL.OnImportDynamicSettings(fileDialog.FileName);
+				if (result.Length == 0)
 				{
 					msg.SetText("The import succeeded!");
 					msg.SetImage(CustomMessageBox.statusImage.ok);
 				}
 				else
 				{
-					string result = "File location unknown. Define the path to the archive before importing.";
 					msg.SetText(result);
 					msg.SetImage(CustomMessageBox.statusImage.error);
 				}
