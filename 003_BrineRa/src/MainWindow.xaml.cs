@@ -39,6 +39,7 @@ namespace BrineRa
              // A missing value falls back to this default of 1, so an unset flag reads as true.
              long? res = 1;
              Object keyValue = rKey.GetValue(key, res);
+             rKey.Close();
              if (keyValue != null)
              {
                  // Convert.ToInt64 accepts both the DWORD written by SetBooleanRegistryKeyValue
@@ -62,6 +63,7 @@ namespace BrineRa
              // The strings "1" and "0" are stored with DWord kind, so they are written as the
              // numbers 1 and 0 that GetBooleanRegistryKeyValue compares against.
              rKey.SetValue(key, value ? "1" : "0", RegistryValueKind.DWord);
+             rKey.Close();
          }
         public MainWindow()
         {
@@ -285,8 +287,9 @@ namespace BrineRa
             {
                 // Native resources held by the wrapper are released only on a real exit.
                 m_apiWrapper.CleanUpPointers();
-                m_nIcon.Visible = true;
+                m_nIcon.Visible = false;
                 m_nIcon.Icon = null;
+                m_nIcon.Dispose();
             }
             else
             {

@@ -20,6 +20,7 @@ namespace BrineRa
       RegistryKey rk = Registry.CurrentUser.CreateSubKey(subKey);
       Int64? value = 1;
       object o = rk.GetValue(key, value);
+      rk.Close();
       if (o != null)
       {
         value = Convert.ToInt64(o);
@@ -38,6 +39,7 @@ namespace BrineRa
       RegistryKey rk = Registry.CurrentUser.CreateSubKey(subKey);
       string stringValue = (value == true ? "1" : "0");
       rk.SetValue(key, stringValue, RegistryValueKind.DWord);
+      rk.Close();
     }
 
 
